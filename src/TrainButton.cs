@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenject;
 using UnityEngine.UI;
-using kakera.Ex;
 
 [RequireComponent(typeof(Image))]
 public class TrainButton : MonoBehaviour

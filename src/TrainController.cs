@@ -136,6 +136,7 @@ public class TrainController : MonoBehaviour
 		_stationsArrived = 0;
 		_stationsNotPassed = 0;
 		_tutorMovementSent = false;
+		_currentStationAtWhichStopped = null;
 
 		_acceleration = _info.GetAcceleraion();
 		_deceleration = _info.GetDecceleraion();
@@ -150,6 +151,7 @@ public class TrainController : MonoBehaviour
 		var passengerAtStation = Mathf.Min(_info.GetMaxPassengersCount(), _city.Passengers / _city.StationsAtWay);
 		Debug.Log("Passengers at station " + passengerAtStation);
 		_world.Init(passengerAtStation);
+		_currentPassingStation = _world.GetNextStation();
 		_cabin.SetDoorsState(_isDoorsOpened);
 
 		_sound.LoadSound("engine"+_cabin.SoundSuffix);

@@ -4,7 +4,6 @@ using UnityEngine.UI;
 using System.Collections;
 using Zenject;
 using System.Collections.Generic;
-using UnityEngine.SceneManagement;
 
 /// <summary>
 /// Generates land tiles, scenery and stations ahead of the world's scroll position, and answers

@@ -1,0 +1,12 @@
+public static class Data
+{
+	public enum Params
+	{
+		Coins,
+		Experience,
+		CurrentCity,
+		SelectedCity,
+		CurrentTrain,
+		TutorialShown
+	}
+}

@@ -1,0 +1,4 @@
+public interface IStaticDataManager
+{
+	float Get (string key);
+}
