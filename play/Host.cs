@@ -18,6 +18,7 @@ public static class Host
   touch PATH OTHER             OTHER's collider touches PATH's trigger
   ads LOADED COMPLETES         whether a rewarded video is loaded and completes (1 or 0)
   wait SECONDS                 run the game for SECONDS
+  where PATH                   print the position of an object
   screen                       print the coins and the active texts and marks of the screen";
 
 	public static void Main ()
@@ -62,6 +63,8 @@ public static class Host
 			case "wait":
 				Engine.Run (float.Parse (a [1]));
 				return "";
+			case "where":
+				return Find (a [1]).transform.position + "\n";
 			case "screen":
 				return Screen ();
 			default:

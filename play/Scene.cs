@@ -71,6 +71,7 @@ public static class Scene
 		mapRect.sizeDelta = new Vector2 (1080, 1920);
 		mapRect.pivot = Vector2.zero;
 		map.Content = (RectTransform)Child ("Content", map.gameObject).transform;
+		map.Content.localPosition = new Vector3 (0, 960);
 		map.WaysParent = Child ("Ways", map.Content.gameObject).transform;
 		GameObject garageButton = Child ("GarageButton", map.gameObject);
 		garageButton.AddComponent<Image> ();

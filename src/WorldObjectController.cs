@@ -23,6 +23,7 @@ public class WorldObjectController: MonoBehaviour
 		if(sprite.MainSprite != null)
 		{
 			MainRenderer.sprite = sprite.MainSprite;
+			MainRenderer.enabled = true;
 		}
 		else
 		{
