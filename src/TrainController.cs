@@ -506,7 +506,7 @@ public class TrainController : MonoBehaviour
 			else if(!_world.IsTrainAtStation(_isFirstLevels))
 				SetState(State.BetweenStations);
 
-			if(_state == State.BetweenStations)
+			if(_state == State.BetweenStations && !_isLevelFinalized)
 			{
                 if(distance > 0 && distance < 1000)
                 {
