@@ -81,6 +81,8 @@ public static class Scene
 
 		CabinController cabin = Add<CabinController> ("Cabin", canvas);
 		cabin.AllPassengersText = Counter ("OnBoard", cabin.gameObject);
+		// Boarding sets this counter every half second, so it counts up in less.
+		cabin.AllPassengersText.TimeToSet = 0.4f;
 		cabin.PassengersText = Counter ("Delivered", cabin.gameObject);
 		cabin.InfoText = Add<Text> ("Info", cabin.gameObject);
 		cabin.MessageText = Add<Text> ("Message", cabin.gameObject);
