@@ -1,5 +1,6 @@
 // The example host: loads the scene, then reads one command a line from standard input and runs
-// frames. Paths are names joined by '/'; among siblings of the same name, name[i] is the i-th.
+// frames. Paths are names joined by '/'; among siblings of the same name, name[i] is the i-th; a
+// name also finds an object that renamed itself to that name, a space and more.
 using System;
 using System.IO;
 using System.Linq;
@@ -103,7 +104,7 @@ public static class Host
 			int open = part.IndexOf ('[');
 			string name = open < 0 ? part : part.Substring (0, open);
 			int index = open < 0 ? 0 : int.Parse (part.Substring (open + 1, part.Length - open - 2));
-			found = siblings.Where (g => g.name == name).ElementAt (index);
+			found = siblings.Where (g => g.name == name || g.name.StartsWith (name + " ")).ElementAt (index);
 		}
 		return found;
 	}

@@ -85,7 +85,7 @@ public class GameController : MonoBehaviour
 	{
 		_player.SetCurrentTrain (train);
 		for (int i = 0; i < _cards.Count; i++) {
-			_cards [i].MarkTrain (_trains.Trains [i] == train);
+			_cards [i].Init (null, OnTrainChoosed);
 		}
 		ShowParams ();
 	}

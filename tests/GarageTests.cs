@@ -31,7 +31,7 @@ public class GarageTests : GameTest
 		Coins = 1000000;
 		Do ("press Game OnGarageClick", "press " + C + "2] OnButtonClick");
 		Assert.Equal (0, Coins);
-		Assert.EndsWith ("Mark", Marks (2));
+		Assert.Equal ("Mark", Marks (2));
 		Assert.Equal ("", Marks (0));
 		Assert.Equal ("4500", Text (P + "0]/Price"));
 		Do ("press " + C + "0] OnButtonClick");
