@@ -141,17 +141,17 @@ namespace DG.Tweening
 				return t => target.anchoredPosition = Lerp (from, endValue, t);
 			});
 
-		public static Tween DOColor (this Graphic target, Color endValue, float duration) =>
+		static Tween ColorTo (Component target, Func<Color> get, Action<Color> set, Color endValue, float duration) =>
 			new Tween (target, duration, () => {
-				Color from = target.color;
-				return t => target.color = Color.LerpUnclamped (from, endValue, t);
+				Color from = get ();
+				return t => set (Color.LerpUnclamped (from, endValue, t));
 			});
 
+		public static Tween DOColor (this Graphic target, Color endValue, float duration) =>
+			ColorTo (target, () => target.color, c => target.color = c, endValue, duration);
+
 		public static Tween DOColor (this SpriteRenderer target, Color endValue, float duration) =>
-			new Tween (target, duration, () => {
-				Color from = target.color;
-				return t => target.color = Color.LerpUnclamped (from, endValue, t);
-			});
+			ColorTo (target, () => target.color, c => target.color = c, endValue, duration);
 
 		public static Tween DOFade (this CanvasGroup target, float endValue, float duration) =>
 			new Tween (target, duration, () => {

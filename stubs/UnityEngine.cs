@@ -331,9 +331,10 @@ namespace UnityEngine
 		{
 			for (int n = Mathf.RoundToInt (seconds / FrameTime); n > 0; n--) {
 				_frame++;
-				List<MonoBehaviour> live = All.Where (g => g.activeInHierarchy).SelectMany (g => g._components.OfType<MonoBehaviour> ()).ToList ();
+				List<Component> active = All.Where (g => g.activeInHierarchy).SelectMany (g => g._components).ToList ();
+				List<MonoBehaviour> live = active.OfType<MonoBehaviour> ().ToList ();
 				Each (live, "FixedUpdate");
-				foreach (Rigidbody body in All.Where (g => g.activeInHierarchy).SelectMany (g => g._components.OfType<Rigidbody> ()).ToList ()) {
+				foreach (Rigidbody body in active.OfType<Rigidbody> ()) {
 					body.Step ();
 				}
 				Each (live, "Update");
