@@ -169,18 +169,17 @@ public class MapController : MonoBehaviour, IDragHandler
 
 			Vector2 pos = (Vector2)(controller.transform.position - Content.position);
 
-			// The Approximately(…, 0) checks treat a bound still at zero as unset, so the first
-			// city seeds it; a bound that really sits at 0 is overwritten by the next city.
-			if (pos.x < _visibleArea.xMin || Mathf.Approximately (_visibleArea.xMin, 0)) {
+			// The first city seeds every bound.
+			if (pos.x < _visibleArea.xMin || i == 0) {
 				_visibleArea.xMin = pos.x;
 			}
-			if (pos.x > _visibleArea.xMax || Mathf.Approximately (_visibleArea.xMax, 0)) {
+			if (pos.x > _visibleArea.xMax || i == 0) {
 				_visibleArea.xMax = pos.x;
 			}
-			if (pos.y < _visibleArea.yMin || Mathf.Approximately (_visibleArea.yMin, 0)) {
+			if (pos.y < _visibleArea.yMin || i == 0) {
 				_visibleArea.yMin = pos.y;
 			}
-			if (pos.y > _visibleArea.yMax || Mathf.Approximately (_visibleArea.yMax, 0)) {
+			if (pos.y > _visibleArea.yMax || i == 0) {
 				_visibleArea.yMax = pos.y;
 			}
 
@@ -265,8 +264,8 @@ public class MapController : MonoBehaviour, IDragHandler
 
 	/// <summary>
 	/// Tapping a locked city selects a neighbour of the current city: ConnectedWith[1] if the
-	/// locked city comes later in the collection, else ConnectedWith[0]. The later case needs at
-	/// least two connections.
+	/// locked city comes later in the collection and there is a second connection, else
+	/// ConnectedWith[0].
 	/// </summary>
 	private void OnLockedChoosed (CityInfoController controller)
 	{
@@ -280,7 +279,7 @@ public class MapController : MonoBehaviour, IDragHandler
 				current = i;
 			}
 		}
-		if (locked > current) {
+		if (locked > current && _currentCity.GetCityInfo ().ConnectedWith.Length > 1) {
 			OnCityChoosed (GetControllerByCityTitle (_currentCity.GetCityInfo ().ConnectedWith [1]));
 		} else {
 			OnCityChoosed (GetControllerByCityTitle (_currentCity.GetCityInfo ().ConnectedWith [0]));

@@ -68,6 +68,7 @@ public class TextCounterView : MonoBehaviour
 	/// </summary>
 	public long GetValue ()
 	{
+		InitText ();
 		return long.Parse (_text.text);
 	}
 }

@@ -396,7 +396,7 @@ public class TrainController : MonoBehaviour
 			case State.BetweenStations:
 				// A non-null stopped station means the train left a station it served. Null means
 				// it passed one without stopping, which charges the fine, floored so the coin
-				// balance never goes negative.
+				// balance never goes negative, and loses the passengers on board.
 				if(_currentStationAtWhichStopped != null)
 				{
 					_betweenStationsText = "station_is_approaching";
@@ -410,6 +410,8 @@ public class TrainController : MonoBehaviour
 					_betweenStationsText = "station_passed";
 					Analytics.LogEvent("level_station_miss", "current_number", _stationsArrived, "total_number", _city.StationsAtWay, "speed", _currentSpeed);
 					_playerData.SetInt(Data.Params.Coins, Mathf.Max(_playerData.GetInt(Data.Params.Coins) - GetFineValue(), 0));
+					_loadedValue = 0;
+					_cabin.SetAllPassengersText(_loadedValue);
 					_cabin.HideStopSign();
 				}
 

@@ -64,8 +64,8 @@ public class ZombieController : MonoBehaviour
             Vector3 va = rigidbody.position + DirectionMove * speedMove * Time.deltaTime;
             rigidbody.MovePosition(va);
             Quaternion newRotate = rigidbody.rotation;
-            // The look target is the reverse of the step direction.
-            newRotate *= Quaternion.LookRotation(rigidbody.position - va, Vector3.up);
+            // The look target is the step direction.
+            newRotate = Quaternion.LookRotation(va - rigidbody.position, Vector3.up);
             newRotate = Quaternion.Slerp(rigidbody.rotation, newRotate, rotationSpeed * Time.deltaTime);
             rigidbody.MoveRotation(newRotate);
         }
@@ -76,9 +76,9 @@ public class ZombieController : MonoBehaviour
     {
         if (other.CompareTag("MainCamera"))
         {
-            // A second ChangeState loop starts 1 second later. The first one is not stopped, so
-            // repeated hits stack loops.
+            // The wander loop stops and starts again 1 second later.
             move = false;
+            StopAllCoroutines();
             animator.SetFloat("RandDeath", Random.value);
             animator.SetTrigger("Death");
             Invoke("InvokeStart", 1f);

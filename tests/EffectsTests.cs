@@ -85,14 +85,17 @@ public class EffectsTests : GameTest
 		Transform zombie = Host.Find ("Zombie").transform;
 		Animator animator = Get<Animator> ("Zombie");
 		Do ("wait 3");
-		Vector3 at = zombie.position;
 		Assert.True (animator.GetBool ("Move"));
-		Assert.True (at.x != 0 && at.y == 0 && zombie.rotation.y != 0);
+		Vector3 from = zombie.position;
+		Do ("wait 0.5");
+		Vector3 at = zombie.position;
+		Quaternion look = Quaternion.LookRotation (at - from, Vector3.up), turned = zombie.rotation;
+		Assert.True (at.x != 0 && at.y == 0 && Mathf.Abs (look.x * turned.x + look.y * turned.y + look.z * turned.z + look.w * turned.w) > 0.99f);
 		Do ("touch Zombie MainCamera", "wait 0.5");
 		Assert.False (animator.GetBool ("Move"));
 		Assert.True (animator.GetBool ("Death"));
 		Assert.Equal (at, zombie.position);
-		Do ("wait 3");
+		Do ("wait 4");
 		Assert.NotEqual (at, zombie.position);
 	}
 }

@@ -82,6 +82,8 @@ public class LevelTests : GameTest
 		StopAtStation ();
 		Assert.Equal ("Open the doors", Info);
 		Assert.Equal ("Good", Message);
+		Do ("press Train TryToggleDoors", "wait 0.7");
+		Assert.Equal (0, Coins);
 	}
 
 	[Fact]

@@ -59,5 +59,8 @@ public class MapTests : GameTest
 		Do ("press Game OnGarageClick", "press Game OnGarageClose");
 		Assert.Contains (Node + "[3]/Selected", Do ("press " + Node + "[4] OnClick", "screen"));
 		Assert.Contains (Node + "[1]/Selected", Do ("press " + Node + "[0] OnClick", "screen"));
+
+		Get<CityInfoController> (Node + "[2]").GetCityInfo ().ConnectedWith = new [] { "city4" };
+		Assert.Contains (Node + "[3]/Selected", Do ("press " + Node + "[4] OnClick", "screen"));
 	}
 }
