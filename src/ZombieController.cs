@@ -63,9 +63,8 @@ public class ZombieController : MonoBehaviour
         {
             Vector3 va = rigidbody.position + DirectionMove * speedMove * Time.deltaTime;
             rigidbody.MovePosition(va);
-            Quaternion newRotate = rigidbody.rotation;
             // The look target is the step direction.
-            newRotate = Quaternion.LookRotation(va - rigidbody.position, Vector3.up);
+            Quaternion newRotate = Quaternion.LookRotation(va - rigidbody.position, Vector3.up);
             newRotate = Quaternion.Slerp(rigidbody.rotation, newRotate, rotationSpeed * Time.deltaTime);
             rigidbody.MoveRotation(newRotate);
         }
