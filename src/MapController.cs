@@ -167,7 +167,7 @@ public class MapController : MonoBehaviour, IDragHandler
 				_mapRectTransform.rect.size / 2f
 			);
 
-			Vector2 pos = (Vector2)(controller.transform.position - Content.position);
+			Vector2 pos = controller.transform.position - Content.position;
 
 			// The first city seeds every bound.
 			if (pos.x < _visibleArea.xMin || i == 0) {

@@ -569,8 +569,7 @@ public class TrainController : MonoBehaviour
 		// Braking distance is v²/(2·decel) plus a margin of 2·v, in relative units, scaled into
 		// world units the same way Update scales movement. For example, v = 0.5, decel = 0.25, max
 		// speed 10 gives (0.5 + 1) × 50 = 75.
-		int distance = (int) (((_currentSpeed * _currentSpeed) / (2f * _deceleration) + _currentSpeed * 2f) * _info.GetMaxSpeed() * 5f);
-		return distance;
+		return (int) (((_currentSpeed * _currentSpeed) / (2f * _deceleration) + _currentSpeed * 2f) * _info.GetMaxSpeed() * 5f);
 	}
 
 	void FinalizeLevel()

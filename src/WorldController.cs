@@ -134,8 +134,7 @@ public class WorldController : MonoBehaviour
 	{
 		var distance = GetDistanceToNextStation();
 		// Window: from -20 to 8 normally, widened to -30 to 40 for the first cities.
-		var res = distance < (bigRange ? 40 : 8) && distance > (bigRange ? -30 : -20);
-		return res;
+		return distance < (bigRange ? 40 : 8) && distance > (bigRange ? -30 : -20);
 	}
 
 	
