@@ -225,10 +225,10 @@ public class TrainController : MonoBehaviour
 
 	public int GetFineValue()
 	{
-		int passengerProfit = (int)_constData.Get("PassengerFine");
+		int passengerFine = (int)_constData.Get("PassengerFine");
 		// The fine scales with the passengers currently on board, and they are lost if a station
 		// is skipped.
-		return _loadedValue * passengerProfit;
+		return _loadedValue * passengerFine;
 	}
 
 	public void TryToggleDoors()

@@ -80,9 +80,9 @@ public class WorldController : MonoBehaviour
 			_stations = new List<StationController>();
 			for(int i = 0; i < _objectsSprites.Stations.Length; i++)
 			{
-				GameObject spr = Instantiate(_objectsSprites.Stations[i]);
-				spr.transform.SetParent(transform);
-				_stations.Add(spr.GetComponent<StationController>());
+				GameObject station = Instantiate(_objectsSprites.Stations[i]);
+				station.transform.SetParent(transform);
+				_stations.Add(station.GetComponent<StationController>());
 			}
 		}
 

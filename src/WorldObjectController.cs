@@ -14,22 +14,22 @@ public class WorldObjectController: MonoBehaviour
 
 	private Transform _transform;
 	
-	public void Init(WorldObject sprite, bool withFade = true)
+	public void Init(WorldObject worldObject, bool withFade = true)
 	{
 		// Reused instances may still hold a prefab child from an earlier Init. Children are
 		// collected first so the hierarchy is not changed during enumeration.
 		Clear();
 
-		if(sprite.MainSprite != null)
+		if(worldObject.MainSprite != null)
 		{
-			MainRenderer.sprite = sprite.MainSprite;
+			MainRenderer.sprite = worldObject.MainSprite;
 			MainRenderer.enabled = true;
 		}
 		else
 		{
 			MainRenderer.enabled = false;
 			
-			var main = UnityEngine.Object.Instantiate(sprite.MainPrefab);
+			var main = UnityEngine.Object.Instantiate(worldObject.MainPrefab);
 			main.transform.SetParent(GetTransform());
 			main.transform.localPosition = Vector3.zero;
 		}

@@ -61,10 +61,10 @@ public class ZombieController : MonoBehaviour
     {
         if (move)
         {
-            Vector3 va = rigidbody.position + DirectionMove * speedMove * Time.deltaTime;
-            rigidbody.MovePosition(va);
+            Vector3 nextPosition = rigidbody.position + DirectionMove * speedMove * Time.deltaTime;
+            rigidbody.MovePosition(nextPosition);
             // The look target is the step direction.
-            Quaternion newRotate = Quaternion.LookRotation(va - rigidbody.position, Vector3.up);
+            Quaternion newRotate = Quaternion.LookRotation(nextPosition - rigidbody.position, Vector3.up);
             newRotate = Quaternion.Slerp(rigidbody.rotation, newRotate, rotationSpeed * Time.deltaTime);
             rigidbody.MoveRotation(newRotate);
         }
