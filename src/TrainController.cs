@@ -428,7 +428,7 @@ public class TrainController : MonoBehaviour
 				_stationsArrived++;
 
 				if(param1 != null)
-					_cabin.ShowText(string.Format(Dordevel.Localizator.s("stop_at_station",SystemLanguage.Unknown), (int)param1));
+					_cabin.ShowText(string.Format(Dordevel.Localizator.s("stop_at_station",SystemLanguage.Unknown), param1));
 
 				_currentPassingStation = _world.GetNextStation();
 				break;
@@ -479,7 +479,7 @@ public class TrainController : MonoBehaviour
 
 			case State.AtStationLoaded:
 				if(param1 != null)
-					_cabin.ShowText(string.Format(Dordevel.Localizator.s("at_board",SystemLanguage.Unknown), (int)param1), 3);
+					_cabin.ShowText(string.Format(Dordevel.Localizator.s("at_board",SystemLanguage.Unknown), param1), 3);
 				if(!_player.IsTutorialShown())
 					_cabin.ShowHandlerHint();
 				break;
